@@ -124,6 +124,22 @@ namespace DruidAdminTool.Models
     }
 
     /// <summary>
+    /// A single ping target; a null count or timeout falls back to the defaults above
+    /// </summary>
+    public sealed class NetworkTargetItem
+    {
+        public string IpAddress { get; set; } = string.Empty;
+
+        public string Name { get; set; } = string.Empty;
+
+        public bool Enabled { get; set; } = true;
+
+        public int? PingCount { get; set; } = null;
+
+        public int? PingTimeout { get; set; } = null;
+    }
+
+    /// <summary>
     /// Configuration for disk performance monitoring
     /// </summary>
     public sealed class DiskPerformanceSettings
@@ -179,6 +195,20 @@ namespace DruidAdminTool.Models
     }
 
     /// <summary>
+    /// A work location offered to the user
+    /// </summary>
+    public sealed class WorkLocationItem
+    {
+        public string Id { get; set; } = string.Empty;
+
+        public string Name { get; set; } = string.Empty;
+
+        public string Description { get; set; } = string.Empty;
+
+        public bool IsDefault { get; set; } = false;
+    }
+
+    /// <summary>
     /// Configuration for fault categories management
     /// </summary>
     public sealed class FaultCategoriesSettings
@@ -192,6 +222,32 @@ namespace DruidAdminTool.Models
         public string LastUpdated { get; set; } = DateTime.Now.ToString("yyyy-MM-dd");
 
         public List<FaultCategory> Categories { get; set; } = new();
+    }
+
+    /// <summary>
+    /// A top-level fault category with its subcategories
+    /// </summary>
+    public sealed class FaultCategory
+    {
+        public string Id { get; set; } = string.Empty;
+
+        public string Name { get; set; } = string.Empty;
+
+        public string Description { get; set; } = string.Empty;
+
+        public List<FaultSubcategory> Subcategories { get; set; } = new();
+    }
+
+    /// <summary>
+    /// A subcategory under a fault category
+    /// </summary>
+    public sealed class FaultSubcategory
+    {
+        public string Id { get; set; } = string.Empty;
+
+        public string Name { get; set; } = string.Empty;
+
+        public string Description { get; set; } = string.Empty;
     }
 
     /// <summary>
@@ -332,5 +388,21 @@ namespace DruidAdminTool.Models
         /// -1 means nothing has been assigned yet.
         /// </summary>
         public int LastAssignedIndex { get; set; } = -1;
+    }
+
+    /// <summary>
+    /// A ConnectWise member in the assignment group
+    /// </summary>
+    public sealed class ConnectWiseAssignmentMember
+    {
+        public int MemberId { get; set; }
+
+        public string Identifier { get; set; } = string.Empty;
+
+        public string Name { get; set; } = string.Empty;
+
+        public string Email { get; set; } = string.Empty;
+
+        public bool IsActive { get; set; } = true;
     }
 }

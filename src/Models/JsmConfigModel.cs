@@ -155,4 +155,18 @@ namespace DruidAdminTool.Models
         /// </summary>
         public int LastAssignedIndex { get; set; } = -1; // For round robin tracking
     }
+
+    /// <summary>
+    /// A Jira user in the assignment group
+    /// </summary>
+    public sealed class AssignmentGroupMember
+    {
+        public string AccountId { get; set; } = string.Empty;
+
+        public string DisplayName { get; set; } = string.Empty;
+
+        public string EmailAddress { get; set; } = string.Empty;
+
+        public bool IsActive { get; set; } = true;
+    }
 }

@@ -572,5 +572,13 @@ namespace DruidAdminTool.Services
         public override string ToString() => $"{Name} ({Identifier})";
     }
 
+    public class ConnectWiseMember
+    {
+        public int Id { get; set; }
+        public string Identifier { get; set; } = string.Empty;
+        public string FullName { get; set; } = string.Empty;
+        public string? PrimaryEmail { get; set; }
+    }
+
     #endregion
 }

@@ -290,4 +290,57 @@ namespace DruidAdminTool.Services
             return users;
         }
     }
+
+    #region JSM API Response Models
+
+    /// <summary>
+    /// One page of /rest/servicedeskapi/servicedesk
+    /// </summary>
+    public class ServiceDeskListResponse
+    {
+        /// <summary>
+        /// Null when the body lacks the flag, which the paging loop reads as the last page.
+        /// </summary>
+        public bool? IsLastPage { get; set; }
+        public List<ServiceDeskInfo>? Values { get; set; }
+    }
+
+    /// <summary>
+    /// One page of /rest/servicedeskapi/servicedesk/{id}/requesttype
+    /// </summary>
+    public class RequestTypeListResponse
+    {
+        public bool? IsLastPage { get; set; }
+        public List<RequestTypeInfo>? Values { get; set; }
+    }
+
+    public class ServiceDeskInfo
+    {
+        /// <summary>
+        /// The API sends ids as strings; callers parse them with int.TryParse.
+        /// </summary>
+        public string Id { get; set; } = string.Empty;
+        public string ProjectKey { get; set; } = string.Empty;
+        public string ProjectName { get; set; } = string.Empty;
+
+        public override string ToString() => $"{ProjectName} ({ProjectKey})";
+    }
+
+    public class RequestTypeInfo
+    {
+        public string Id { get; set; } = string.Empty;
+        public string Name { get; set; } = string.Empty;
+
+        public override string ToString() => Name;
+    }
+
+    public class JiraUserInfo
+    {
+        public string AccountId { get; set; } = string.Empty;
+        public string DisplayName { get; set; } = string.Empty;
+        public string EmailAddress { get; set; } = string.Empty;
+        public bool Active { get; set; }
+    }
+
+    #endregion
 }
