@@ -1,0 +1,137 @@
+using System.Reflection;
+using DruidAdminTool.Forms;
+
+namespace DruidAdminTool.Tests;
+
+/// <summary>
+/// Test helper: opens MainForm on screen as Program does, reaches its private parts, clicks its
+/// buttons, pumps the message loop and answers the dialogs and message boxes it shows.
+/// </summary>
+internal sealed class Ui : IDisposable
+{
+    private const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+    private readonly Timer _timer = new() { Interval = 50 };
+
+    public MainForm Form { get; } = new();
+
+    /// <summary>
+    /// Texts of the message boxes shown so far, oldest first.
+    /// </summary>
+    public List<string> Messages { get; } = [];
+
+    /// <summary>
+    /// Paths typed into the next file or folder dialogs; an empty queue cancels them.
+    /// </summary>
+    public Queue<string> Paths { get; } = new();
+
+    /// <summary>
+    /// The answer given to message boxes that ask Yes or No.
+    /// </summary>
+    public DialogResult YesNoReply { get; set; } = DialogResult.Yes;
+
+    public Ui()
+    {
+        Form.Show();
+        _timer.Tick += (_, _) => AnswerDialogs();
+        _timer.Start();
+        Pump();
+    }
+
+    public T Get<T>(string field) => Get<T>(Form, field);
+
+    public static T Get<T>(object owner, string field) =>
+        (T)owner.GetType().GetField(field, Members)!.GetValue(owner)!;
+
+    public static void Call(object owner, string method, params object[] args) =>
+        owner.GetType().GetMethod(method, Members)!.Invoke(owner, args);
+
+    /// <summary>
+    /// Clicks the visible button with this caption anywhere under root.
+    /// </summary>
+    public void Click(Control root, string caption)
+    {
+        var button = Descendants(root).OfType<Button>().First(b => b.Text == caption && b.Visible);
+        button.PerformClick();
+        Pump();
+    }
+
+    /// <summary>
+    /// Clicks a File or Help menu entry by its caption without the access-key ampersand.
+    /// </summary>
+    public void Menu(string caption)
+    {
+        var strip = Get<MenuStrip>("_menuStrip");
+        var item = strip.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>())
+            .First(i => i.Text.Replace("&", "") == caption);
+        item.PerformClick();
+        Pump();
+    }
+
+    public void Navigate(string key)
+    {
+        NavButtons().First(b => (string)b.Tag == key).PerformClick();
+        Pump();
+    }
+
+    public IEnumerable<Button> NavButtons() => Get<Panel>("_navContentPanel").Controls.OfType<Button>();
+
+    public static IEnumerable<Control> Descendants(Control root) =>
+        root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+    /// <summary>
+    /// Runs the message loop until done holds, failing after the timeout.
+    /// </summary>
+    public static void Until(Func<bool> done, int seconds = 30)
+    {
+        var end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out waiting for the program");
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
+    public static void Pump()
+    {
+        for (var i = 0; i < 5; i++) Application.DoEvents();
+    }
+
+    private void AnswerDialogs()
+    {
+        foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+        {
+            var type = form.GetType();
+            if (type.Name == "MessageBoxForm")
+            {
+                Messages.Add(Get<string>(form, "msgbox_text"));
+                var buttons = Get<MessageBoxButtons>(form, "msgbox_buttons");
+                form.DialogResult = buttons == MessageBoxButtons.YesNo ? YesNoReply : DialogResult.OK;
+            }
+            else if (type.GetField("owner", Members)?.GetValue(form) is CommonDialog dialog)
+            {
+                if (Paths.Count == 0)
+                {
+                    form.DialogResult = DialogResult.Cancel;
+                }
+                else if (dialog is FolderBrowserDialog folder)
+                {
+                    folder.SelectedPath = Paths.Dequeue();
+                    form.DialogResult = DialogResult.OK;
+                }
+                else
+                {
+                    Get<ComboBox>(dialog, "fileNameComboBox").Text = Paths.Dequeue();
+                    Get<Button>(dialog, "openSaveButton").PerformClick();
+                }
+            }
+        }
+    }
+
+    public void Dispose()
+    {
+        _timer.Dispose();
+        Form.Dispose();
+        Pump();
+    }
+}
