@@ -31,6 +31,8 @@ internal sealed class Ui : IDisposable
 
     public Ui()
     {
+        // Continuations of the panels' async handlers come back to this thread, as under Application.Run.
+        System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         Form.Show();
         _timer.Tick += (_, _) => AnswerDialogs();
         _timer.Start();
@@ -39,8 +41,12 @@ internal sealed class Ui : IDisposable
 
     public T Get<T>(string field) => Get<T>(Form, field);
 
-    public static T Get<T>(object owner, string field) =>
-        (T)owner.GetType().GetField(field, Members)!.GetValue(owner)!;
+    public static T Get<T>(object owner, string field)
+    {
+        var type = owner.GetType();
+        while (type.GetField(field, Members) is null) type = type.BaseType!;
+        return (T)type.GetField(field, Members)!.GetValue(owner)!;
+    }
 
     public static void Call(object owner, string method, params object[] args) =>
         owner.GetType().GetMethod(method, Members)!.Invoke(owner, args);
