@@ -105,7 +105,7 @@ namespace DruidAdminTool.Forms
             {
                 if (e.Link?.LinkData is string url)
                 {
-                    Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+                    OpenInBrowser(url);
                 }
             };
 
@@ -150,11 +150,21 @@ namespace DruidAdminTool.Forms
             link.Padding = new Padding(0, 3, 0, 0);
             link.LinkClicked += (s, e) => 
             {
-                // UseShellExecute must be true so the URL opens in the default browser; without it
-                // .NET tries to run the URL as an executable and throws.
-                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+                OpenInBrowser(url);
             };
             return link;
+        }
+
+        /// <summary>
+        /// Hands the URL to the desktop's browser. UseShellExecute must be true on Windows; without
+        /// it .NET tries to run the URL as an executable and throws. Mono's shell execute cannot
+        /// open URLs, so on Unix the URL goes to xdg-open.
+        /// </summary>
+        private static void OpenInBrowser(string url)
+        {
+            Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
+                ? new ProcessStartInfo("xdg-open", url) { UseShellExecute = false }
+                : new ProcessStartInfo(url) { UseShellExecute = true });
         }
     }
 }
