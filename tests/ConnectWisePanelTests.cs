@@ -13,10 +13,9 @@ public class ConnectWisePanelTests
     private static (Ui ui, ConnectWiseConfigPanel panel) OpenPanel(string privateKey = "cw-private")
     {
         var ui = new Ui();
-        var panels = ui.Get<Dictionary<string, Control>>("_configPanels");
-        Ui.Get<ComboBox>(panels["General"], "_itsmProviderComboBox").SelectedItem = "ConnectWise";
+        ui.ChooseProvider("ConnectWise");
         ui.Navigate("ConnectWiseConfig");
-        var panel = (ConnectWiseConfigPanel)panels["ConnectWiseConfig"];
+        var panel = ui.Panel<ConnectWiseConfigPanel>("ConnectWiseConfig");
         Ui.Get<TextBox>(panel, "_companyIdTextBox").Text = "druid";
         Ui.Get<TextBox>(panel, "_publicKeyTextBox").Text = "cw-public";
         Ui.Get<TextBox>(panel, "_privateKeyTextBox").Text = privateKey;
@@ -139,7 +138,7 @@ public class ConnectWisePanelTests
     [Fact]
     public void SaveItsmConfigWritesTheChoicesAndOpenThenSaveKeepsTheIds()
     {
-        var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        var folder = Ui.NewFolder();
         var file = Path.Combine(folder, "ConnectWiseConfiguration.json");
         var (ui, panel) = OpenPanel();
         using (ui)
@@ -176,10 +175,9 @@ public class ConnectWisePanelTests
         reopened.Paths.Enqueue(file);
         reopened.Menu("Open Configuration...");
         Assert.Equal(["ConnectWise configuration loaded successfully!"], reopened.Messages);
-        var panels = reopened.Get<Dictionary<string, Control>>("_configPanels");
-        Ui.Get<ComboBox>(panels["General"], "_itsmProviderComboBox").SelectedItem = "ConnectWise";
+        reopened.ChooseProvider("ConnectWise");
         reopened.Navigate("ConnectWiseConfig");
-        Assert.Equal("Europe (eu.myconnectwise.net)", Ui.Get<ComboBox>(panels["ConnectWiseConfig"], "_serverUrlComboBox").Text);
+        Assert.Equal("Europe (eu.myconnectwise.net)", Ui.Get<ComboBox>(reopened.Panel<Control>("ConnectWiseConfig"), "_serverUrlComboBox").Text);
         var copy = Path.Combine(folder, "copy.json");
         reopened.Paths.Enqueue(copy);
         reopened.Menu("Save ITSM Config...");

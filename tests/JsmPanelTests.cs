@@ -13,10 +13,9 @@ public class JsmPanelTests
     private static (Ui ui, JsmConfigPanel panel) OpenPanel(string token = "jsm-token-123")
     {
         var ui = new Ui();
-        var panels = ui.Get<Dictionary<string, Control>>("_configPanels");
-        Ui.Get<ComboBox>(panels["General"], "_itsmProviderComboBox").SelectedItem = "JSM";
+        ui.ChooseProvider("JSM");
         ui.Navigate("JsmConfig");
-        var panel = (JsmConfigPanel)panels["JsmConfig"];
+        var panel = ui.Panel<JsmConfigPanel>("JsmConfig");
         Ui.Get<TextBox>(panel, "_instanceUrlTextBox").Text = "https://localhost";
         Ui.Get<TextBox>(panel, "_authEmailTextBox").Text = "admin@example.com";
         Ui.Get<TextBox>(panel, "_apiTokenTextBox").Text = token;
@@ -114,7 +113,7 @@ public class JsmPanelTests
     [Fact]
     public void SaveItsmConfigWritesEverySettingAndOpenBringsThemBack()
     {
-        var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        var folder = Ui.NewFolder();
         var file = Path.Combine(folder, "JsmConfiguration.json");
         var (ui, panel) = OpenPanel();
         using (ui)
@@ -151,10 +150,9 @@ public class JsmPanelTests
         reopened.Menu("Open Configuration...");
         Ui.Pump();
         Assert.Equal(["JSM configuration loaded successfully!"], reopened.Messages);
-        var panels = reopened.Get<Dictionary<string, Control>>("_configPanels");
-        Ui.Get<ComboBox>(panels["General"], "_itsmProviderComboBox").SelectedItem = "JSM";
+        reopened.ChooseProvider("JSM");
         reopened.Navigate("JsmConfig");
-        Assert.Equal("1 engineer in group (click Fetch to view)", Ui.Get<Label>(panels["JsmConfig"], "_groupMemberCountLabel").Text);
+        Assert.Equal("1 engineer in group (click Fetch to view)", Ui.Get<Label>(reopened.Panel<Control>("JsmConfig"), "_groupMemberCountLabel").Text);
         var copy = Path.Combine(folder, "copy.json");
         reopened.Paths.Enqueue(copy);
         reopened.Menu("Save ITSM Config...");

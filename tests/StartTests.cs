@@ -21,7 +21,7 @@ public class StartTests
         Assert.Equal(["&File", "&Help"], ui.Get<MenuStrip>("_menuStrip").Items.Cast<ToolStripItem>().Select(i => i.Text));
         Assert.Equal(AppKeys, ui.NavButtons().Where(b => b.Visible).OrderBy(b => b.Top).Select(b => (string)b.Tag));
         Assert.Contains(Ui.Descendants(ui.Form).OfType<Label>(), l => l.Text == "ITSM INTEGRATIONS" && l.Visible);
-        Assert.True(ui.Get<Dictionary<string, Control>>("_configPanels")["General"].Visible);
+        Assert.True(ui.Panel<Control>("General").Visible);
         var toolbar = Ui.Descendants(ui.Get<Panel>("_toolbarPanel")).OfType<Button>().ToList();
         Assert.Equal(["Open...", "Save AppPrefs", "Save ITSM Config", "Export All"], toolbar.Select(b => b.Text));
         Assert.True(toolbar[1].Enabled);
@@ -45,7 +45,7 @@ public class StartTests
             Assert.False(saveItsm.Enabled);
         }
 
-        Ui.Get<ComboBox>(panels["General"], "_itsmProviderComboBox").SelectedItem = "ServiceNow";
+        ui.ChooseProvider("ServiceNow");
         ui.Navigate("ServiceNowConfig");
         Assert.True(panels["ServiceNowConfig"].Visible);
         Assert.Contains(Ui.Descendants(panels["ServiceNowConfig"]).OfType<Label>(), l => l.Text == "Coming Soon");
@@ -59,18 +59,17 @@ public class StartTests
     {
         using var ui = new Ui();
         var panels = ui.Get<Dictionary<string, Control>>("_configPanels");
-        var provider = Ui.Get<ComboBox>(panels["General"], "_itsmProviderComboBox");
         IEnumerable<string> ItsmShown() => ui.Get<Dictionary<string, Button>>("_itsmNavButtons").Where(b => b.Value.Visible).Select(b => b.Key);
 
         Assert.Empty(ItsmShown());
-        provider.SelectedItem = "JSM";
+        ui.ChooseProvider("JSM");
         Assert.Equal(["JsmConfig"], ItsmShown());
-        provider.SelectedItem = "ConnectWise";
+        ui.ChooseProvider("ConnectWise");
         Assert.Equal(["ConnectWiseConfig"], ItsmShown());
 
         ui.Navigate("ConnectWiseConfig");
         Assert.Equal("Save CW Config", ui.Get<Button>("_saveItsmConfigButton").Text);
-        provider.SelectedItem = "None";
+        ui.ChooseProvider("None");
         Ui.Pump();
         Assert.Empty(ItsmShown());
         Assert.Equal(["General"], panels.Where(p => p.Value.Visible).Select(p => p.Key));

@@ -12,6 +12,11 @@ internal sealed class Ui : IDisposable
     private const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     private readonly Timer _timer = new() { Interval = 50 };
 
+    /// <summary>
+    /// The newest window; only it answers dialogs, so an older one left open takes none of its answers.
+    /// </summary>
+    private static Ui? _current;
+
     public MainForm Form { get; } = new();
 
     /// <summary>
@@ -33,13 +38,33 @@ internal sealed class Ui : IDisposable
     {
         // Continuations of the panels' async handlers come back to this thread, as under Application.Run.
         System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        _current = this;
         Form.Show();
-        _timer.Tick += (_, _) => AnswerDialogs();
+        _timer.Tick += (_, _) =>
+        {
+            if (_current == this) AnswerDialogs();
+        };
         _timer.Start();
         Pump();
     }
 
+    /// <summary>
+    /// Called with any other modal window, such as About, before it is closed.
+    /// </summary>
+    public Action<Form>? OtherDialog { get; set; }
+
     public T Get<T>(string field) => Get<T>(Form, field);
+
+    public T Panel<T>(string key) where T : Control => (T)Get<Dictionary<string, Control>>("_configPanels")[key];
+
+    /// <summary>
+    /// Picks the ITSM provider in the General panel, as a person does.
+    /// </summary>
+    public void ChooseProvider(string provider) =>
+        Get<ComboBox>(Panel<Control>("General"), "_itsmProviderComboBox").SelectedItem = provider;
+
+    public static string NewFolder() =>
+        Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "druid-tests", Guid.NewGuid().ToString("N"))).FullName;
 
     public static T Get<T>(object owner, string field)
     {
@@ -131,11 +156,17 @@ internal sealed class Ui : IDisposable
                     Get<Button>(dialog, "openSaveButton").PerformClick();
                 }
             }
+            else
+            {
+                OtherDialog?.Invoke(form);
+                form.Close();
+            }
         }
     }
 
     public void Dispose()
     {
+        if (_current == this) _current = null;
         _timer.Dispose();
         Form.Dispose();
         Pump();
