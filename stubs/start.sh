@@ -15,10 +15,10 @@ if [ ! -f obj/cert/stand-in.crt ]; then
   for host in $hosts; do names="$names,DNS:$host"; done
   openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=ITSM stand-in" \
     -addext "subjectAltName=$names" -keyout obj/cert/stand-in.key -out obj/cert/stand-in.crt 2>/dev/null
-  cp obj/cert/stand-in.crt /usr/local/share/ca-certificates/itsm-stand-in.crt
-  update-ca-certificates >/dev/null 2>&1
-  cert-sync --quiet /etc/ssl/certs/ca-certificates.crt
 fi
+cp obj/cert/stand-in.crt /usr/local/share/ca-certificates/itsm-stand-in.crt
+update-ca-certificates >/dev/null 2>&1
+cert-sync --quiet /etc/ssl/certs/ca-certificates.crt
 
 dotnet build -c Release -v q -nologo >/dev/null
 nohup dotnet bin/Release/net10.0/ItsmStandIn.dll --urls https://127.0.0.1:443 \
