@@ -10,17 +10,13 @@ namespace DruidAdminTool.Tests;
 /// </summary>
 public class ConnectWisePanelTests
 {
-    private static (Ui ui, ConnectWiseConfigPanel panel) OpenPanel(string privateKey = "cw-private")
-    {
-        var ui = new Ui();
-        ui.ChooseProvider("ConnectWise");
-        ui.Navigate("ConnectWiseConfig");
-        var panel = ui.Panel<ConnectWiseConfigPanel>("ConnectWiseConfig");
-        Ui.Get<TextBox>(panel, "_companyIdTextBox").Text = "druid";
-        Ui.Get<TextBox>(panel, "_publicKeyTextBox").Text = "cw-public";
-        Ui.Get<TextBox>(panel, "_privateKeyTextBox").Text = privateKey;
-        return (ui, panel);
-    }
+    private static (Ui ui, ConnectWiseConfigPanel panel) OpenPanel(string privateKey = "cw-private") =>
+        Ui.ShowItsmPanel<ConnectWiseConfigPanel>("ConnectWise", "ConnectWiseConfig", new()
+        {
+            ["_companyIdTextBox"] = "druid",
+            ["_publicKeyTextBox"] = "cw-public",
+            ["_privateKeyTextBox"] = privateKey
+        });
 
     private static IEnumerable<string?> Texts(ComboBox combo) => combo.Items.Cast<object>().Select(i => i.ToString());
 
@@ -43,17 +39,11 @@ public class ConnectWisePanelTests
         var (ui, panel) = OpenPanel(privateKey: "wrong");
         using var _ = ui;
         var status = Ui.Get<Label>(panel, "_connectionStatusLabel");
-        string Test()
-        {
-            ui.Click(panel, "Test Connection");
-            Ui.Until(() => status.Text != "Testing...");
-            return status.Text;
-        }
 
-        Assert.Equal("Authentication failed. Check your Company ID, Public Key, and Private Key.", Test());
+        Assert.Equal("Authentication failed. Check your Company ID, Public Key, and Private Key.", ui.TestConnection(panel));
         Assert.Equal(DruidPalette.RubyRed, status.ForeColor);
         Ui.Get<TextBox>(panel, "_privateKeyTextBox").Text = "cw-private";
-        Assert.Equal("Connected to ConnectWise v2025.1.12345", Test());
+        Assert.Equal("Connected to ConnectWise v2025.1.12345", ui.TestConnection(panel));
         Assert.Equal(DruidPalette.ForestGreen, status.ForeColor);
     }
 
@@ -138,8 +128,7 @@ public class ConnectWisePanelTests
     [Fact]
     public void SaveItsmConfigWritesTheChoicesAndOpenThenSaveKeepsTheIds()
     {
-        var folder = Ui.NewFolder();
-        var file = Path.Combine(folder, "ConnectWiseConfiguration.json");
+        var file = Path.Combine(Ui.NewFolder(), "ConnectWiseConfiguration.json");
         var (ui, panel) = OpenPanel();
         using (ui)
         {
@@ -171,16 +160,7 @@ public class ConnectWisePanelTests
         Assert.Equal((151, ConnectWiseAssignmentStrategy.Unassigned),
             (written.AssignmentGroup.Members.Single().MemberId, written.AssignmentGroup.Strategy));
 
-        using var reopened = new Ui();
-        reopened.Paths.Enqueue(file);
-        reopened.Menu("Open Configuration...");
-        Assert.Equal(["ConnectWise configuration loaded successfully!"], reopened.Messages);
-        reopened.ChooseProvider("ConnectWise");
-        reopened.Navigate("ConnectWiseConfig");
-        Assert.Equal("Europe (eu.myconnectwise.net)", Ui.Get<ComboBox>(reopened.Panel<Control>("ConnectWiseConfig"), "_serverUrlComboBox").Text);
-        var copy = Path.Combine(folder, "copy.json");
-        reopened.Paths.Enqueue(copy);
-        reopened.Menu("Save ITSM Config...");
-        Assert.Equal(File.ReadAllText(file), File.ReadAllText(copy));
+        Ui.OpenAndSaveAgain(file, "ConnectWise", "ConnectWiseConfig", panel =>
+            Assert.Equal("Europe (eu.myconnectwise.net)", Ui.Get<ComboBox>(panel, "_serverUrlComboBox").Text));
     }
 }

@@ -10,17 +10,13 @@ namespace DruidAdminTool.Tests;
 /// </summary>
 public class JsmPanelTests
 {
-    private static (Ui ui, JsmConfigPanel panel) OpenPanel(string token = "jsm-token-123")
-    {
-        var ui = new Ui();
-        ui.ChooseProvider("JSM");
-        ui.Navigate("JsmConfig");
-        var panel = ui.Panel<JsmConfigPanel>("JsmConfig");
-        Ui.Get<TextBox>(panel, "_instanceUrlTextBox").Text = "https://localhost";
-        Ui.Get<TextBox>(panel, "_authEmailTextBox").Text = "admin@example.com";
-        Ui.Get<TextBox>(panel, "_apiTokenTextBox").Text = token;
-        return (ui, panel);
-    }
+    private static (Ui ui, JsmConfigPanel panel) OpenPanel(string token = "jsm-token-123") =>
+        Ui.ShowItsmPanel<JsmConfigPanel>("JSM", "JsmConfig", new()
+        {
+            ["_instanceUrlTextBox"] = "https://localhost",
+            ["_authEmailTextBox"] = "admin@example.com",
+            ["_apiTokenTextBox"] = token
+        });
 
     private static void FetchDesks(Ui ui, JsmConfigPanel panel)
     {
@@ -34,20 +30,14 @@ public class JsmPanelTests
         var (ui, panel) = OpenPanel(token: "wrong");
         using var _ = ui;
         var status = Ui.Get<Label>(panel, "_connectionStatusLabel");
-        string Test()
-        {
-            ui.Click(panel, "Test Connection");
-            Ui.Until(() => status.Text != "Testing...");
-            return status.Text;
-        }
 
-        Assert.Equal("Connection failed: Unauthorized", Test());
+        Assert.Equal("Connection failed: Unauthorized", ui.TestConnection(panel));
         Assert.Equal(Color.Red, status.ForeColor);
         Ui.Get<TextBox>(panel, "_apiTokenTextBox").Text = "jsm-token-123";
-        Assert.Equal("Connection successful!", Test());
+        Assert.Equal("Connection successful!", ui.TestConnection(panel));
         Assert.Equal(Color.Green, status.ForeColor);
         Ui.Get<TextBox>(panel, "_instanceUrlTextBox").Text = "https://127.0.0.1:1";
-        Assert.StartsWith("Network error: ", Test());
+        Assert.StartsWith("Network error: ", ui.TestConnection(panel));
     }
 
     [Fact]
@@ -113,8 +103,7 @@ public class JsmPanelTests
     [Fact]
     public void SaveItsmConfigWritesEverySettingAndOpenBringsThemBack()
     {
-        var folder = Ui.NewFolder();
-        var file = Path.Combine(folder, "JsmConfiguration.json");
+        var file = Path.Combine(Ui.NewFolder(), "JsmConfiguration.json");
         var (ui, panel) = OpenPanel();
         using (ui)
         {
@@ -145,18 +134,7 @@ public class JsmPanelTests
         Assert.Equal((2, 21, "u-eva", AssignmentStrategy.LeastLoaded),
             (written.ServiceDeskId, written.RequestTypeId, written.AssignmentGroup.Members.Single().AccountId, written.AssignmentGroup.Strategy));
 
-        using var reopened = new Ui();
-        reopened.Paths.Enqueue(file);
-        reopened.Menu("Open Configuration...");
-        Ui.Pump();
-        Assert.Equal(["JSM configuration loaded successfully!"], reopened.Messages);
-        reopened.ChooseProvider("JSM");
-        reopened.Navigate("JsmConfig");
-        Assert.Equal("1 engineer in group (click Fetch to view)", Ui.Get<Label>(reopened.Panel<Control>("JsmConfig"), "_groupMemberCountLabel").Text);
-        var copy = Path.Combine(folder, "copy.json");
-        reopened.Paths.Enqueue(copy);
-        reopened.Menu("Save ITSM Config...");
-        Ui.Pump();
-        Assert.Equal(File.ReadAllText(file), File.ReadAllText(copy));
+        Ui.OpenAndSaveAgain(file, "JSM", "JsmConfig", panel =>
+            Assert.Equal("1 engineer in group (click Fetch to view)", Ui.Get<Label>(panel, "_groupMemberCountLabel").Text));
     }
 }

@@ -63,6 +63,49 @@ internal sealed class Ui : IDisposable
     public void ChooseProvider(string provider) =>
         Get<ComboBox>(Panel<Control>("General"), "_itsmProviderComboBox").SelectedItem = provider;
 
+    /// <summary>
+    /// Opens a window, picks the provider, shows its panel and types the given text fields into it.
+    /// </summary>
+    public static (Ui ui, T panel) ShowItsmPanel<T>(string provider, string key, Dictionary<string, string> texts) where T : Control
+    {
+        var ui = new Ui();
+        ui.ChooseProvider(provider);
+        ui.Navigate(key);
+        var panel = ui.Panel<T>(key);
+        foreach (var text in texts) Get<TextBox>(panel, text.Key).Text = text.Value;
+        return (ui, panel);
+    }
+
+    /// <summary>
+    /// Clicks Test Connection and returns the status it ends on.
+    /// </summary>
+    public string TestConnection(Control panel)
+    {
+        var status = Get<Label>(panel, "_connectionStatusLabel");
+        Click(panel, "Test Connection");
+        Until(() => status.Text != "Testing...");
+        return status.Text;
+    }
+
+    /// <summary>
+    /// Opens the ITSM file in a new window, lets check look at the provider's panel, then saves it
+    /// again without fetching anything: the copy must equal the file.
+    /// </summary>
+    public static void OpenAndSaveAgain(string file, string provider, string key, Action<Control> check)
+    {
+        using var ui = new Ui();
+        ui.Paths.Enqueue(file);
+        ui.Menu("Open Configuration...");
+        Assert.Equal([$"{provider} configuration loaded successfully!"], ui.Messages);
+        ui.ChooseProvider(provider);
+        ui.Navigate(key);
+        check(ui.Panel<Control>(key));
+        var copy = file + ".copy";
+        ui.Paths.Enqueue(copy);
+        ui.Menu("Save ITSM Config...");
+        Assert.Equal(File.ReadAllText(file), File.ReadAllText(copy));
+    }
+
     public static string NewFolder() =>
         Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "druid-tests", Guid.NewGuid().ToString("N"))).FullName;
 
