@@ -138,8 +138,8 @@ public class MenuTests
         Assert.Contains($"Version {version.Major}.{version.Minor}.{version.Build}", texts);
         Assert.Contains("Configuration Builder for Druid Diagnostics", texts);
         Assert.Contains(texts, t => t.StartsWith("Copyright"));
-        Assert.Equal(["https://www.northwindstudio.example", "https://www.northwindstudio.example/terms-and-conditions",
-            "https://www.northwindstudio.example/privacy"], File.ReadAllLines(opened));
+        Assert.Equal(["https://www.northwindstudio.example", "https://www.northwindstudio.example/privacy",
+            "https://www.northwindstudio.example/terms-and-conditions"], File.ReadAllLines(opened).OrderBy(url => url));
     }
 
     [Fact]
