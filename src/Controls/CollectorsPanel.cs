@@ -113,7 +113,7 @@ public class CollectorsPanel : UserControl
         contentPanel.Controls.Add(CreateSpacer(15));
         
         // Network & Peripherals section
-        var networkHeader = CreateSectionHeader("Network & Peripherals");
+        var networkHeader = CreateSectionHeader("Network && Peripherals");
         contentPanel.Controls.Add(networkHeader);
         contentPanel.Controls.Add(CreateSpacer(10));
         
@@ -136,7 +136,7 @@ public class CollectorsPanel : UserControl
         contentPanel.Controls.Add(CreateSpacer(15));
         
         // Software & logs section
-        var softwareHeader = CreateSectionHeader("Software & Logs");
+        var softwareHeader = CreateSectionHeader("Software && Logs");
         contentPanel.Controls.Add(softwareHeader);
         contentPanel.Controls.Add(CreateSpacer(10));
         
