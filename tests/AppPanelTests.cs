@@ -19,16 +19,7 @@ public class AppPanelTests
         ui.Menu("Save AppPreference...");
         Assert.Equal("AppPreference saved successfully!", ui.Messages.Last());
         ui.Dispose();
-        return Open(file);
-    }
-
-    private static Ui Open(string file)
-    {
-        var ui = new Ui();
-        ui.Paths.Enqueue(file);
-        ui.Menu("Open Configuration...");
-        Assert.Equal(["AppPreference configuration loaded successfully!"], ui.Messages);
-        return ui;
+        return Ui.Open(file, "AppPreference");
     }
 
     private static object? Read(Control panel, string field) => Ui.Get<Control>(panel, field) switch
@@ -124,7 +115,7 @@ public class AppPanelTests
 
         using var reopened = SaveAndReopen(ui);
         var again = reopened.Panel<Control>("Network");
-        Assert.Equal((5, 2000), ((int)Ui.Get<NumericUpDown>(again, "_defaultPingCountNumeric").Value, (int)Ui.Get<NumericUpDown>(again, "_defaultPingTimeoutNumeric").Value));
+        Assert.Equal([5, 2000], new[] { "_defaultPingCountNumeric", "_defaultPingTimeoutNumeric" }.Select(f => Read(again, f)));
         Assert.Equal(
             [["8.8.4.4", "Google DNS Secondary", true, "", ""], ["1.1.1.1", "Cloudflare DNS", true, "", ""], ["10.0.0.1", "Gateway", false, "", "500"]],
             Rows(Ui.Get<DataGridView>(again, "_targetsGrid"), "IpAddress", "Name", "Enabled", "PingCount", "PingTimeout"));
@@ -149,7 +140,7 @@ public class AppPanelTests
         model.EventLogSettings.TimeRangeHours = 500;
         model.EventLogSettings.MaxEventsPerLog = 5;
         new ConfigFileService().SaveAppPreference(model, file);
-        using var ui = Open(file);
+        using var ui = Ui.Open(file, "AppPreference");
         var panel = ui.Panel<Control>("EventLog");
         Assert.Equal([168, 100], new[] { "_timeRangeHoursNumeric", "_maxEventsPerLogNumeric" }.Select(f => Read(panel, f)));
     }
@@ -230,7 +221,7 @@ public class AppPanelTests
 
         var empty = Path.Combine(Ui.NewFolder(), "AppPreference.json");
         new ConfigFileService().SaveAppPreference(new AppPreferenceModel(), empty);
-        using var defaults = Open(empty);
+        using var defaults = Ui.Open(empty, "AppPreference");
         Assert.Equal(["Hardware", "Software", "Network", "Security", "Other"],
             Ui.Get<TreeView>(defaults.Panel<Control>("FaultCategories"), "_categoriesTreeView").Nodes.Cast<TreeNode>().Select(n => n.Text));
     }

@@ -93,10 +93,7 @@ internal sealed class Ui : IDisposable
     /// </summary>
     public static void OpenAndSaveAgain(string file, string provider, string key, Action<Control> check)
     {
-        using var ui = new Ui();
-        ui.Paths.Enqueue(file);
-        ui.Menu("Open Configuration...");
-        Assert.Equal([$"{provider} configuration loaded successfully!"], ui.Messages);
+        using var ui = Open(file, provider);
         ui.ChooseProvider(provider);
         ui.Navigate(key);
         check(ui.Panel<Control>(key));
@@ -104,6 +101,18 @@ internal sealed class Ui : IDisposable
         ui.Paths.Enqueue(copy);
         ui.Menu("Save ITSM Config...");
         Assert.Equal(File.ReadAllText(file), File.ReadAllText(copy));
+    }
+
+    /// <summary>
+    /// Opens the file with File > Open Configuration... in a new window, which must report it as the given kind.
+    /// </summary>
+    public static Ui Open(string file, string kind)
+    {
+        var ui = new Ui();
+        ui.Paths.Enqueue(file);
+        ui.Menu("Open Configuration...");
+        Assert.Equal([$"{kind} configuration loaded successfully!"], ui.Messages);
+        return ui;
     }
 
     public static string NewFolder() =>
