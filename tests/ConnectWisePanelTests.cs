@@ -52,8 +52,16 @@ public class ConnectWisePanelTests
     {
         var (ui, panel) = OpenPanel();
         using var _ = ui;
+        var saved = new ConnectWiseConfigModel
+        {
+            CompanyId = "druid", PublicKey = "cw-public", PrivateKey = "cw-private",
+            BoardId = 1, TypeId = 102, TypeName = "Request", SubtypeId = 111, ItemId = 122, StatusId = 131
+        };
+        panel.LoadFromModel(saved);
 
         FetchBoards(ui, panel);
+        panel.SaveToModel(saved);
+        Assert.Equal((4, 0, "", null, null, 0), (saved.BoardId, saved.TypeId, saved.TypeName, saved.SubtypeId, saved.ItemId, saved.StatusId));
 
         var boards = Texts(Ui.Get<ComboBox>(panel, "_boardComboBox")).ToList();
         Assert.Equal(98, boards.Count);

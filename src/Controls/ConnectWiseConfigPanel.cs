@@ -1094,6 +1094,12 @@ public partial class ConnectWiseConfigPanel : UserControl
             model.TypeId = type.Id;
             model.TypeName = type.Name;
         }
+        else if (_typeComboBox.Items.Count > 0)
+        {
+            // (None) on a board whose types are listed clears the type.
+            model.TypeId = 0;
+            model.TypeName = string.Empty;
+        }
         else
         {
             // The name is not written back here, so the model keeps its existing TypeName.
@@ -1105,6 +1111,11 @@ public partial class ConnectWiseConfigPanel : UserControl
             model.SubtypeId = subtype.Id;
             model.SubtypeName = subtype.Name;
         }
+        else if (_subtypeComboBox.Items.Count > 0)
+        {
+            model.SubtypeId = null;
+            model.SubtypeName = string.Empty;
+        }
         else
         {
             model.SubtypeId = _pendingSubtypeId;
@@ -1114,6 +1125,11 @@ public partial class ConnectWiseConfigPanel : UserControl
         {
             model.ItemId = item2.Id;
             model.ItemName = item2.Name;
+        }
+        else if (_itemComboBox.Items.Count > 0)
+        {
+            model.ItemId = null;
+            model.ItemName = string.Empty;
         }
         else
         {
@@ -1134,6 +1150,12 @@ public partial class ConnectWiseConfigPanel : UserControl
         {
             model.StatusId = status.Id;
             model.StatusName = status.Name;
+        }
+        else if (_typeComboBox.Items.Count > 0)
+        {
+            // The chosen board's lists are loaded and it has no open status.
+            model.StatusId = 0;
+            model.StatusName = string.Empty;
         }
         else if (_pendingStatusId > 0)
         {
