@@ -131,6 +131,10 @@ public class ConnectWisePanelTests
         ui.Click(panel, "Add Selected");
         Assert.Equal("2 members in group", count.Text);
         Assert.Equal([true, true, false], grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["InGroup"].Value));
+        ui.Click(panel, "Clear All");
+        Assert.Equal("0 members in group", count.Text);
+        panel.SaveToModel(saved);
+        Assert.Empty(saved.AssignmentGroup.Members);
     }
 
     [Fact]

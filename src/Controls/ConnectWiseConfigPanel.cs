@@ -794,7 +794,7 @@ public partial class ConnectWiseConfigPanel : UserControl
         }
 
         // If no members fetched, fall back to stored group members count
-        if (count == 0 && _storedGroupMembers.Count > 0)
+        if (_membersGridView.Rows.Count == 0 && _storedGroupMembers.Count > 0)
         {
             count = _storedGroupMembers.Count;
             _groupMemberCountLabel.Text = count == 1
@@ -1210,8 +1210,8 @@ public partial class ConnectWiseConfigPanel : UserControl
             }
         }
 
-        // If no members selected but we have stored members, preserve them
-        if (model.AssignmentGroup.Members.Count == 0 && _storedGroupMembers.Count > 0)
+        // If members were not fetched, preserve the stored ones
+        if (_membersGridView.Rows.Count == 0 && _storedGroupMembers.Count > 0)
         {
             // A copy is stored so later edits to the model list do not change _storedGroupMembers.
             model.AssignmentGroup.Members = _storedGroupMembers.ToList();
