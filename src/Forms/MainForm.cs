@@ -202,10 +202,13 @@ public class MainForm : Form
         _navContentPanel = new Panel
         {
             Dock = DockStyle.Fill,
+            AutoScroll = true,
             BackColor = Color.Transparent,
             Padding = new Padding(0, 10, 0, 0)
         };
         _navPanel.Controls.Add(_navContentPanel);
+        // Docked last, so it fills only the space the footer leaves.
+        _navContentPanel.BringToFront();
 
         // Header
         var headerPanel = new Panel 
