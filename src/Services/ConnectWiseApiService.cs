@@ -36,8 +36,10 @@ namespace DruidAdminTool.Services
         /// </summary>
         public void Configure(string serverUrl, string companyId, string publicKey, string privateKey)
         {
-            // Ensure URL starts with https://
+            // Ensure URL starts with https://, also in place of a plain http://
             var normalizedUrl = serverUrl.TrimEnd('/');
+            if (normalizedUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
+                normalizedUrl = normalizedUrl.Substring("http://".Length);
             if (!normalizedUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
             {
                 normalizedUrl = "https://" + normalizedUrl;
